@@ -26,8 +26,8 @@ namespace boor {
             // add.
             uw = (int)(1 + this.Width / W);
             vh = (int)(1 + this.Height / H);
-            u = new double[uw * vh];
-            v = new double[uw * vh];
+            u = new double[uw * (vh + 1)];
+            v = new double[uw * (vh + 1)];
             for (int h = 0; h < Height; h += H)
                 for (int x = 0; x < Width; x += W)
                     grid.Children.Add(createCell(x, h));
@@ -74,7 +74,7 @@ namespace boor {
             // The inversion constant swings between 40000 and 160000. A point at distance d from
             // the lens centre maps to distance glassR/d, so 100000/100 gives 1000.
             double glassR = 100000.0 + 60000.0 * Math.Sin(frames * 0.031);
-            for (int y1 = 0; y1 < vh * H; y1 += H) {
+            for (int y1 = 0; y1 <= vh * H; y1 += H) {
                 p = y1 / H * uw;
                 for (int x1 = 0; x1 < uw * W; x1 += W) {
                     // The lens centre stays within 5% to 95% of the control. At 0.005 per frame
