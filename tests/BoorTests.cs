@@ -45,12 +45,11 @@ public class BoorTests
         var warp = (Warp)scenes[0];
         frameAt(182.1);
         Assert.Empty(scenes);
-        var cell = (Shape)((Panel)warp.FindName("grid")).Children[0];
-        var stopped = ((MatrixTransform)cell.Fill.Transform).Matrix;
+        var stopped = Transforms(warp);
         frameAt(1000);
         Assert.Empty(scenes);
         Assert.EndsWith(" -2", info.Text);
-        Assert.Equal(stopped, ((MatrixTransform)cell.Fill.Transform).Matrix);
+        Assert.Equal(stopped, Transforms(warp));
     }
 
     static Matrix[] Transforms(Warp warp) {

@@ -112,7 +112,7 @@ namespace System.Windows
 
         static void Load(UIElement element) {
             (element as FrameworkElement)?.OnLoaded();
-            if (element is UserControl control && control.Content != null)
+            if (element is UserControl control)
                 Load(control.Content);
             if (element is Panel panel)
                 foreach (var child in panel.Children.ToArray())
