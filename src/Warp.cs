@@ -26,8 +26,8 @@ namespace boor {
             // add.
             uw = (int)(1 + this.Width / W);
             vh = (int)(1 + this.Height / H);
-            u = new double[uw * (vh + 1)];
-            v = new double[uw * (vh + 1)];
+            u = new double[(uw + 1) * (vh + 1)];
+            v = new double[(uw + 1) * (vh + 1)];
             for (int h = 0; h < Height; h += H)
                 for (int x = 0; x < Width; x += W)
                     grid.Children.Add(createCell(x, h));
@@ -65,7 +65,7 @@ namespace boor {
             render.Begin();
 
             frames++;
-            // The indexing below needs one cell per grid point.
+            // The indexing below needs one cell per grid square.
             if (Visibility == Visibility.Collapsed ||
                 grid.Children.Count < vh * uw)
                 return;
@@ -75,8 +75,8 @@ namespace boor {
             // the lens centre maps to distance glassR/d, so 100000/100 gives 1000.
             double glassR = 100000.0 + 60000.0 * Math.Sin(frames * 0.031);
             for (int y1 = 0; y1 <= vh * H; y1 += H) {
-                p = y1 / H * uw;
-                for (int x1 = 0; x1 < uw * W; x1 += W) {
+                p = y1 / H * (uw + 1);
+                for (int x1 = 0; x1 <= uw * W; x1 += W) {
                     // The lens centre stays within 5% to 95% of the control. At 0.005 per frame
                     // the sine repeats about every 1257 frames.
                     double glassX = (0.5 + 0.45 * Math.Sin(frames * 0.005)) * this.Width;
@@ -101,11 +101,11 @@ namespace boor {
                 }
             }
             for (int y1 = 0; y1 < vh * H; y1 += H) {
-                p = y1 / H * uw;
+                p = y1 / H * (uw + 1);
                 for (int x1 = 0; x1 < uw * W; x1 += W) {
                     Shape polygon = (Shape)grid.Children[k++];
                     setMat((MatrixTransform)polygon.Fill.Transform,
-                        u[p], v[p], u[p + 1], v[p + 1], u[p + uw], v[p + uw]);
+                        u[p], v[p], u[p + 1], v[p + 1], u[p + uw + 1], v[p + uw + 1]);
                     p++;
                 }
             }

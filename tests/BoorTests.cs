@@ -100,6 +100,11 @@ public class BoorTests
                 near(cells[k].OffsetX + 30 * cells[k].M11, cells[k + 1].OffsetX);
                 near(cells[k].OffsetY + 30 * cells[k].M12, cells[k + 1].OffsetY);
             }
+            else {
+                // The last cell's right axis reaches the grid point past the row's end, not the next row's first.
+                Assert.InRange(30 * (cells[k].M11 - cells[k - 1].M11), -0.1, 0.1);
+                Assert.InRange(30 * (cells[k].M12 - cells[k - 1].M12), -0.1, 0.1);
+            }
             if (k + 43 < cells.Length) {
                 near(cells[k].OffsetX + 30 * cells[k].M21, cells[k + 43].OffsetX);
                 near(cells[k].OffsetY + 30 * cells[k].M22, cells[k + 43].OffsetY);
