@@ -144,9 +144,9 @@ namespace boor {
             System.Windows.Media.ImageBrush imageBrush;
             imageBrush = new System.Windows.Media.ImageBrush();
             imageBrush.Stretch = System.Windows.Media.Stretch.Fill;
-            BitmapImage bi3 = new BitmapImage();
-            bi3.UriSource = new Uri("images/warp.jpg", UriKind.Relative);
-            imageBrush.ImageSource = bi3;
+            BitmapImage bitmap = new BitmapImage();
+            bitmap.UriSource = new Uri("images/warp.jpg", UriKind.Relative);
+            imageBrush.ImageSource = bitmap;
             System.Windows.Media.Matrix mat = new System.Windows.Media.Matrix();
             imageBrush.Transform = new MatrixTransform { Matrix = Invert(mat) };
 
