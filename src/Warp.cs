@@ -147,8 +147,7 @@ namespace boor {
             BitmapImage bitmap = new BitmapImage();
             bitmap.UriSource = new Uri("images/warp.jpg", UriKind.Relative);
             imageBrush.ImageSource = bitmap;
-            System.Windows.Media.Matrix mat = new System.Windows.Media.Matrix();
-            imageBrush.Transform = new MatrixTransform { Matrix = Invert(mat) };
+            imageBrush.Transform = new MatrixTransform { Matrix = Invert(new System.Windows.Media.Matrix()) };
 
             return imageBrush;
         }
